@@ -12,9 +12,13 @@ bool host = args[0] == "host";
 if (host) network.StartHost(port); else network.StartClient(port);
 float[] levels = args.Skip(2).Select(a => float.Parse(a, CultureInfo.InvariantCulture)).ToArray();
 PlayerControllerB[] players = levels.Select(_ => new GameObject().AddComponent<PlayerControllerB>()).ToArray();
-for (int i = 0; i < levels.Length; i++) players[i].nightVision.intensity = levels[i];
+SetLevels();
 new GameObject().AddComponent<StartOfRound>().allPlayerScripts = players;
 
+void SetLevels()
+{
+    for (int i = 0; i < levels.Length; i++) players[i].nightVision.intensity = levels[i];
+}
 void Frames(int count)
 {
     for (int i = 0; i < count; i++)
@@ -27,7 +31,7 @@ void Print() => Console.WriteLine("night vision: " + string.Join(" ", players.Se
 
 Frames(60);
 Print();
-for (int i = 0; i < levels.Length; i++) players[i].nightVision.intensity = levels[i];
+SetLevels();
 Frames(1);
 Print();
 while (host) Frames(1);
