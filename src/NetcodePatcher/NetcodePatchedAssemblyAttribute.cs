@@ -1,6 +1,6 @@
 using System;
 
-namespace a.NetcodePatcher {
+namespace NetcodePatcher {
     /// <summary>
     /// Assigned to an assembly by the NetcodePatcher project to track if it was patched.
     /// This attribute is applied to an assembly when the NetcodePatcher project post processes it.
