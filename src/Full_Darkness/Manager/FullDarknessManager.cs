@@ -45,7 +45,7 @@ namespace Full_Darkness.Manager
             {
                 // With nightVisionValue 1 and intensityValue 0.75, each player is held at 1 ×
                 // OneMinus(0.75).
-                if (!(nightVisionValue * DiversityLib.DiversityLib.OneMinus(intensityValue) == player.nightVision.intensity))
+                if (nightVisionValue * DiversityLib.DiversityLib.OneMinus(intensityValue) != player.nightVision.intensity)
                 {
                     player.nightVision.intensity = nightVisionValue * DiversityLib.DiversityLib.OneMinus(intensityValue);
                 }
